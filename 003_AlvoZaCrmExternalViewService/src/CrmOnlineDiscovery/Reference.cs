@@ -1,0 +1,56 @@
+namespace AlvoZa.Crm.ExternalView.Service.CrmOnlineDiscovery {
+    using System;
+    using System.Web.Services;
+    using System.Web.Services.Protocols;
+    using System.Xml.Serialization;
+    
+    
+    /// <remarks/>
+    [System.CodeDom.Compiler.GeneratedCodeAttribute("System.Web.Services", "4.0.30128.1")]
+    public delegate void ExecuteCompletedEventHandler(object sender, ExecuteCompletedEventArgs e);
+    
+    /// <remarks/>
+    [System.CodeDom.Compiler.GeneratedCodeAttribute("System.Xml", "4.0.30128.1")]
+    [System.SerializableAttribute()]
+    [System.Xml.Serialization.XmlTypeAttribute(Namespace="http://schemas.microsoft.com/crm/2007/CrmDiscoveryService")]
+    [System.FlagsAttribute()]
+    public enum ClientTypes {
+        
+        /// <remarks/>
+        OutlookLaptop = 1,
+        
+        /// <remarks/>
+        OutlookDesktop = 2,
+        
+        /// <remarks/>
+        DataMigration = 4,
+        
+        /// <remarks/>
+        OutlookConfiguration = 8,
+        
+        /// <remarks/>
+        DataMigrationConfiguration = 16,
+    }
+    
+    /// <remarks/>
+    [System.CodeDom.Compiler.GeneratedCodeAttribute("System.Xml", "4.0.30128.1")]
+    [System.SerializableAttribute()]
+    [System.Xml.Serialization.XmlTypeAttribute(Namespace="http://schemas.microsoft.com/crm/2007/CrmDiscoveryService")]
+    public enum EndUserNotificationClient {
+        
+        /// <remarks/>
+        None = 0,
+        
+        /// <remarks/>
+        WebApplication = 1,
+        
+        /// <remarks/>
+        Portal = 2,
+        
+        /// <remarks/>
+        Outlook = 3,
+        
+        /// <remarks/>
+        Email = 4,
+    }
+}
