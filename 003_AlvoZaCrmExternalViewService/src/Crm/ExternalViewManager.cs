@@ -202,6 +202,7 @@ namespace AlvoZa.Crm.ExternalView.Service.Crm
                 {
                     var resultNodes = result.Elements("result");
                     var resultCount = resultNodes.Count();
+                    hasMoreRecords = false; //set again below only when a match follows a full page
 
                     foreach (var resultNode in resultNodes)
                     {
@@ -240,8 +241,8 @@ namespace AlvoZa.Crm.ExternalView.Service.Crm
                     }
                 }
 
-                //If this is the last page
-                if (isLastPage)
+                //If this page is full and another match follows it
+                if (isLastPage && hasMoreRecords)
                 {
                     break;
                 }

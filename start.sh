@@ -1,0 +1,28 @@
+#!/bin/bash
+# Builds the tree, then serves on 127.0.0.1 until Ctrl-C:
+#   the CRM Online stand-in with its sample data  http://127.0.0.1:5555/
+#   the AlvoZa external view service (003)        http://127.0.0.1:8080/AlvoZa/ViewService.svc
+#   its configuration page                        http://127.0.0.1:8080/AlvoZa/Default.aspx
+# The web applications run under Mono's ASP.NET host, fastcgi-mono-server4 behind nginx.
+set -e
+cd "$(dirname "$0")"
+root=$PWD
+export MONO_IOMAP=all MONO_ASPNET_INHIBIT_SETTINGSMAP=1
+dotnet build CrmViewServices.sln -nologo -v q
+run=$(mktemp -d)
+mkdir -p "$run/tmp" "$run/site"
+ln -s "$root/003_AlvoZaCrmExternalViewService/src" "$run/site/AlvoZa"
+cat > "$run/nginx.conf" <<CONF
+daemon off; pid $run/nginx.pid; error_log $run/nginx-error.log;
+events {}
+http { access_log off; client_body_temp_path $run/tmp; fastcgi_temp_path $run/tmp;
+  server { listen 127.0.0.1:8080; root $run/site;
+    location / { fastcgi_pass 127.0.0.1:9001; include /etc/nginx/fastcgi_params;
+      fastcgi_param PATH_INFO ""; fastcgi_param SCRIPT_FILENAME \$document_root\$fastcgi_script_name; } } }
+CONF
+trap 'kill $(jobs -p) 2>/dev/null; rm -rf "$run"' EXIT
+mono stubs/CrmOnlineServer/bin/Debug/net48/CrmOnlineServer.exe http://127.0.0.1:5555/ stubs/CrmOnlineServer/sample-data.xml &
+fastcgi-mono-server4 /applications=/AlvoZa/:"$root/003_AlvoZaCrmExternalViewService/src/" /socket=tcp:127.0.0.1:9001 &
+nginx -c "$run/nginx.conf" &
+echo "Serving on http://127.0.0.1:8080/ - press Ctrl-C to stop."
+wait
