@@ -8,7 +8,7 @@ set -e
 cd "$(dirname "$0")"
 root=$PWD
 export MONO_IOMAP=all MONO_ASPNET_INHIBIT_SETTINGSMAP=1
-dotnet build CrmViewServices.sln -nologo -v q
+dotnet build CrmViewServices.slnx -nologo -v q
 run=$(mktemp -d)
 mkdir -p "$run/tmp" "$run/site"
 ln -s "$root/003_AlvoZaCrmExternalViewService/src" "$run/site/AlvoZa"
