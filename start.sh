@@ -22,7 +22,12 @@ http { access_log off; client_body_temp_path $run/tmp; fastcgi_temp_path $run/tm
 CONF
 trap 'kill $(jobs -p) 2>/dev/null; rm -rf "$run"' EXIT
 mono stubs/CrmOnlineServer/bin/Debug/net48/CrmOnlineServer.exe http://127.0.0.1:5555/ stubs/CrmOnlineServer/sample-data.xml &
-fastcgi-mono-server4 /applications=/AlvoZa/:"$root/003_AlvoZaCrmExternalViewService/src/" /socket=tcp:127.0.0.1:9001 &
+# Mono may crash when it restarts an application that has made SOAP calls (after Web.config
+# changes); the host is then started again, as IIS starts a new worker process.
+(cd "$run"; trap 'kill $host; exit' TERM; while true; do
+    fastcgi-mono-server4 /applications=/AlvoZa/:"$root/003_AlvoZaCrmExternalViewService/src/" /socket=tcp:127.0.0.1:9001 &
+    host=$!; wait $host || true
+done) &
 nginx -c "$run/nginx.conf" &
 echo "Serving on http://127.0.0.1:8080/ - press Ctrl-C to stop."
 wait

@@ -46,6 +46,13 @@ namespace AlvoZa.Crm.ExternalView.Service
                 webConfig.AppSettings.Settings["CrmOnlineOrganization"].Value = uxOrganisation.Text;
 
                 webConfig.Save();
+                // Restart the application once this response is out, as IIS does when Web.config
+                // changes, so that the saved settings take effect.
+                System.Threading.ThreadPool.QueueUserWorkItem(state =>
+                {
+                    System.Threading.Thread.Sleep(1000);
+                    HttpRuntime.UnloadAppDomain();
+                });
 
                 uxMessage.Text = "Setting saved";
                 uxMessage.ForeColor = System.Drawing.Color.Blue;
