@@ -3,6 +3,7 @@
 #   the CRM Online stand-in with its sample data  http://127.0.0.1:5555/
 #   the AlvoZa external view service (003)        http://127.0.0.1:8080/AlvoZa/ViewService.svc
 #   its configuration page                        http://127.0.0.1:8080/AlvoZa/Default.aspx
+#   the Ixrelor view proxy service (002)          http://127.0.0.1:8080/Ixrelor/ViewService.svc
 # The web applications run under Mono's ASP.NET host, fastcgi-mono-server4 behind nginx.
 set -e
 cd "$(dirname "$0")"
@@ -12,6 +13,7 @@ dotnet build CrmViewServices.slnx -nologo -v q
 run=$(mktemp -d)
 mkdir -p "$run/tmp" "$run/site"
 ln -s "$root/003_AlvoZaCrmExternalViewService/src" "$run/site/AlvoZa"
+ln -s "$root/002_IxrelorCrmViewProxyService/src" "$run/site/Ixrelor"
 cat > "$run/nginx.conf" <<CONF
 daemon off; pid $run/nginx.pid; error_log $run/nginx-error.log;
 events {}
@@ -25,7 +27,8 @@ mono stubs/CrmOnlineServer/bin/Debug/net48/CrmOnlineServer.exe http://127.0.0.1:
 # Mono may crash when it restarts an application that has made SOAP calls (after Web.config
 # changes); the host is then started again, as IIS starts a new worker process.
 (cd "$run"; trap 'kill $host; exit' TERM; while true; do
-    fastcgi-mono-server4 /applications=/AlvoZa/:"$root/003_AlvoZaCrmExternalViewService/src/" /socket=tcp:127.0.0.1:9001 &
+    fastcgi-mono-server4 /socket=tcp:127.0.0.1:9001 \
+        /applications=/AlvoZa/:"$root/003_AlvoZaCrmExternalViewService/src/",/Ixrelor/:"$root/002_IxrelorCrmViewProxyService/src/" &
     host=$!; wait $host || true
 done) &
 nginx -c "$run/nginx.conf" &

@@ -1,4 +1,5 @@
 using System;
+using System.Xml.Linq;
 using AlvoZa.Crm.ExternalView.Service.Caching;
 using AlvoZa.Crm.ExternalView.Service.Crm;
 using Xunit;
@@ -19,6 +20,21 @@ namespace Tests
             Assert.Equal(accepted, result.IsSuccess);
             Assert.Equal(accepted, result.OrgDetail != null);
             Assert.Equal(accepted, string.IsNullOrEmpty(result.Message));
+        }
+
+        [Theory]
+        [InlineData(1, "Alice Brown")]
+        [InlineData(3, "Carol White")]
+        [InlineData(4, "Eve Grey")]
+        [InlineData(5, null)]
+        public void FetchXmlPagesThroughThePagingCookies(int pageNo, string name)
+        {
+            const string fetchXml = "<fetch mapping=\"logical\"><entity name=\"contact\"><attribute name=\"fullname\" />" +
+                "<filter type=\"and\"><condition attribute=\"statecode\" operator=\"eq\" value=\"0\" /></filter></entity></fetch>";
+
+            XElement page = new CrmOnlineQueryManager().FetchXml(fetchXml, pageNo, 1);
+
+            Assert.Equal(name, page == null ? null : (string)page.Element("result").Element("fullname"));
         }
     }
 

@@ -1,8 +1,8 @@
 using Ixrelor.Crm.ViewProxy.Service.Crm;
-using Ixrelor.Crm.ViewProxy.Service.Settings;
+using AlvoZa.Crm.ExternalView.Service.Settings;
 using System.Xml.Linq;
 using Ixrelor.Crm.ViewProxy.Service.Common;
-using Ixrelor.Crm.ViewProxy.Service.Properties;
+using AlvoZa.Crm.ExternalView.Service.Properties;
 using System.ServiceModel;
 using System.Threading;
 

@@ -48,5 +48,5 @@ namespace Ixrelor.Crm.ViewProxy.Service.CrmOnlineDiscovery {
     }
     /// <remarks/>
     [System.CodeDom.Compiler.GeneratedCodeAttribute("System.Web.Services", "4.0.21006.1")]
-    public delegate void ExecuteCompletedEventHandler(object sender, ExecuteCompletedEventArgs e);
+    public delegate void ExecuteCompletedEventHandler(object sender, global::AlvoZa.Crm.ExternalView.Service.CrmOnlineDiscovery.ExecuteCompletedEventArgs e);
 }
