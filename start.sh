@@ -1,6 +1,7 @@
 #!/bin/bash
 # Builds the tree, then serves on 127.0.0.1 until Ctrl-C:
 #   the CRM Online stand-in with its sample data  http://127.0.0.1:5555/
+#   (or with the data file given as the first argument)
 #   the AlvoZa external view service (003)        http://127.0.0.1:8080/AlvoZa/ViewService.svc
 #   its configuration page                        http://127.0.0.1:8080/AlvoZa/Default.aspx
 #   the Ixrelor view proxy service (002)          http://127.0.0.1:8080/Ixrelor/ViewService.svc
@@ -23,7 +24,7 @@ http { access_log off; client_body_temp_path $run/tmp; fastcgi_temp_path $run/tm
       fastcgi_param PATH_INFO ""; fastcgi_param SCRIPT_FILENAME \$document_root\$fastcgi_script_name; } } }
 CONF
 trap 'kill $(jobs -p) 2>/dev/null; rm -rf "$run"' EXIT
-mono stubs/CrmOnlineServer/bin/Debug/net48/CrmOnlineServer.exe http://127.0.0.1:5555/ stubs/CrmOnlineServer/sample-data.xml &
+mono stubs/CrmOnlineServer/bin/Debug/net48/CrmOnlineServer.exe http://127.0.0.1:5555/ "${1:-stubs/CrmOnlineServer/sample-data.xml}" &
 # Mono may crash when it restarts an application that has made SOAP calls (after Web.config
 # changes); the host is then started again, as IIS starts a new worker process.
 (cd "$run"; trap 'kill $host; exit' TERM; while true; do
