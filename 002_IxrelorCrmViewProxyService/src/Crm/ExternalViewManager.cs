@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using System.Linq;
 using System.Xml.Linq;
 using Microsoft.Crm.Sdk;
 using Microsoft.Crm.Sdk.Query;
@@ -9,6 +8,7 @@ using AlvoZa.Crm.ExternalView.Service.Properties;
 using AlvoZa.Crm.ExternalView.Service.Settings;
 using Ixrelor.Crm.ViewProxy.Service.Common;
 using Ixrelor.Crm.ViewProxy.Service.Model;
+using AlvoZaViewManager = AlvoZa.Crm.ExternalView.Service.Crm.ExternalViewManager;
 
 namespace Ixrelor.Crm.ViewProxy.Service.Crm
 {
@@ -87,16 +87,8 @@ namespace Ixrelor.Crm.ViewProxy.Service.Crm
             List<DynamicEntity> savedQueries = queryManager.Query(savedQuery);
             string fetchXml = savedQueries.IsNullOrEmpty() ? null : savedQueries[0].GetPropertyValue<string>("fetchxml");
             if (fetchXml.IsNullOrEmpty()) return ConstructErrorMessage(Resources.INVALIDVIEW_MESSAGE);
-            //Fetch the page and return it as a view result
-            XElement result = queryManager.FetchXml(fetchXml, pageNo, recordLimit);
-            if (result == null) return null;
-            bool moreRecords = result.Attribute("morerecords") != null && result.Attribute("morerecords").Value == "1";
-            int recordCount = result.Elements("result").Count();
-            result.RemoveAttributes();
-            result.Name = "viewresult";
-            result.SetAttributeValue("morerecords", moreRecords.ToString().ToLower());
-            result.SetAttributeValue("recordcount", recordCount);
-            return result;
+            //Fetch the page and return it as a view result, as the external view service does
+            return AlvoZaViewManager.ConstructResultXml(queryManager.FetchXml(fetchXml, pageNo, recordLimit));
         }
 
         /// <summary>

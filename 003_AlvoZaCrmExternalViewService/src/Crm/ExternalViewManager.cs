@@ -312,7 +312,7 @@ namespace AlvoZa.Crm.ExternalView.Service.Crm
             return XElement.Parse(xml.ToString());
         }
         
-        private XElement ConstructResultXml(XElement element)
+        public static XElement ConstructResultXml(XElement element)
         {
             if (element == null)
             {
