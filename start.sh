@@ -25,8 +25,8 @@ http { access_log off; client_body_temp_path $run/tmp; fastcgi_temp_path $run/tm
 CONF
 trap 'kill $(jobs -p) 2>/dev/null; rm -rf "$run"' EXIT
 mono stubs/CrmOnlineServer/bin/Debug/net48/CrmOnlineServer.exe http://127.0.0.1:5555/ "${1:-stubs/CrmOnlineServer/sample-data.xml}" &
-# Mono may crash when it restarts an application that has made SOAP calls (after Web.config
-# changes); the host is then started again, as IIS starts a new worker process.
+# Mono 6.8 often crashes when it restarts an application (after Web.config changes); the host
+# is then started again, as IIS starts a new worker process.
 (cd "$run"; trap 'kill $host; exit' TERM; while true; do
     fastcgi-mono-server4 /socket=tcp:127.0.0.1:9001 \
         /applications=/AlvoZa/:"$root/003_AlvoZaCrmExternalViewService/src/",/Ixrelor/:"$root/002_IxrelorCrmViewProxyService/src/" &
