@@ -100,7 +100,7 @@ namespace Ixrelor.Crm.ViewProxy.Service.Common
                     break;
                 case "StatusProperty":
                     if (typeof(T).Equals(typeof(string))) result = (p as StatusProperty).Value.name;
-                    else if (typeof(T).Equals(typeof(Guid))) result = (p as StatusProperty).Value.Value;
+                    else if (typeof(T).Equals(typeof(int))) result = (p as StatusProperty).Value.Value;
                     break;
                 case "StateProperty":
                     result = (p as StateProperty).Value;

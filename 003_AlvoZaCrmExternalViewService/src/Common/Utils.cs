@@ -116,7 +116,7 @@ namespace AlvoZa.Crm.ExternalView.Service.Common
                         valueOfProperty = ((CustomerProperty)property).Value.name;
                     break;
                 case "StatusProperty":
-                    if (typeof(T).Equals(typeof(Guid)))
+                    if (typeof(T).Equals(typeof(int)))
                         valueOfProperty = ((StatusProperty)property).Value.Value;
                     else if (typeof(T).Equals(typeof(string)))
                         valueOfProperty = ((StatusProperty)property).Value.name;

@@ -73,7 +73,7 @@ namespace AlvoZa.Crm.ExternalView.Service.Crm
         {
             try
             {
-                if (WCFCache.Current[TICKET_CACHEKEY] != null) //kind of double checking
+                if (WCFCache.Current[TICKET_CACHEKEY] != null && WCFCache.Current[ORG_CACHEKEY] != null) //kind of double checking
                 {
                     return new ConnectionResult(true, string.Empty);
                 }
@@ -110,8 +110,8 @@ namespace AlvoZa.Crm.ExternalView.Service.Crm
             }
             catch (System.Web.Services.Protocols.SoapException exception)
             {
-                log.Warn("CrmOnlineQueryManager.Connect() - Error occured" + Environment.NewLine + exception.Detail.InnerText, exception);
-                return new ConnectionResult(false, exception.Detail.InnerText);
+                log.Warn("CrmOnlineQueryManager.Connect() - Error occured" + Environment.NewLine + exception.Detail?.InnerText, exception);
+                return new ConnectionResult(false, exception.Detail?.InnerText ?? exception.Message);
             }
             catch (Exception exception)
             {
@@ -150,7 +150,7 @@ namespace AlvoZa.Crm.ExternalView.Service.Crm
             }
             catch (System.Web.Services.Protocols.SoapException exception)
             {
-                log.Warn("CrmOnlineQueryManager.WhoAmI() - Error occured" + Environment.NewLine + exception.Detail.InnerText, exception);
+                log.Warn("CrmOnlineQueryManager.WhoAmI() - Error occured" + Environment.NewLine + exception.Detail?.InnerText, exception);
             }
             catch (Exception exception)
             {
@@ -182,7 +182,7 @@ namespace AlvoZa.Crm.ExternalView.Service.Crm
             }
             catch (System.Web.Services.Protocols.SoapException exception)
             {
-                log.Warn("CrmOnlineQueryManager.Query() - Error occured" + Environment.NewLine + exception.Detail.InnerText, exception);
+                log.Warn("CrmOnlineQueryManager.Query() - Error occured" + Environment.NewLine + exception.Detail?.InnerText, exception);
                 return null;
             }
             catch (Exception exception)
@@ -205,7 +205,7 @@ namespace AlvoZa.Crm.ExternalView.Service.Crm
             }
             catch (System.Web.Services.Protocols.SoapException exception)
             {
-                log.Warn("CrmOnlineQueryManager.FetchXml() - Error occured" + Environment.NewLine + exception.Detail.InnerText, exception);
+                log.Warn("CrmOnlineQueryManager.FetchXml() - Error occured" + Environment.NewLine + exception.Detail?.InnerText, exception);
                 return null;
             }
             catch (Exception exception)
@@ -269,8 +269,9 @@ namespace AlvoZa.Crm.ExternalView.Service.Crm
 
                 return FetchXml(fetchTemplate.ToString());
             }
-            catch (Exception)
+            catch (Exception exception)
             {
+                log.Warn("CrmOnlineQueryManager.FetchXml() - Error occured", exception);
                 return null;
             }
         }
