@@ -145,7 +145,7 @@ namespace AlvoZa.Crm.ExternalView.Service.Crm
         {
             int filterRecordCount = 0;
             int realPageNo = 1;
-            int realRecordCounter = 1;
+            int filterPageNo = 1;
             bool hasMoreRecords = false;
             bool nofilter = string.IsNullOrEmpty(filter);
             List<string> resultSet = new List<string>();
@@ -208,8 +208,8 @@ namespace AlvoZa.Crm.ExternalView.Service.Crm
                     {
                         pagingCounter++; //track the number of records we checked for the customer
 
-                        bool unMatched = IsResultMatch(resultNode, filter);
-                        if (unMatched) //we found something that matches the filter
+                        bool matched = IsResultMatch(resultNode, filter);
+                        if (matched) //we found something that matches the filter
                         {
                             filterRecordCount++; //count the number of records we found so far that match the filter
 
@@ -223,11 +223,11 @@ namespace AlvoZa.Crm.ExternalView.Service.Crm
                             if (filterRecordCount > recordPerPage) //kick to next page of result!
                             {
                                 filterRecordCount = 1;
-                                realRecordCounter++;
+                                filterPageNo++;
                             }
                             
                             //Track if we should add this item to the result set
-                            if (realRecordCounter == pageNo)
+                            if (filterPageNo == pageNo)
                             {
                                 //add this to the result
                                 resultSet.Add(resultNode.ToString(SaveOptions.DisableFormatting));
