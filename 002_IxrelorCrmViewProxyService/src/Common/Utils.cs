@@ -91,12 +91,12 @@ namespace Ixrelor.Crm.ViewProxy.Service.Common
                     result = (p as CrmNumberProperty).Value.Value;
                     break;
                 case "LookupProperty":
-                    if (typeof(T).Equals(typeof(string))) result = ((p as LookupProperty).Value as CrmReference).name;
-                    else if (typeof(T).Equals(typeof(Guid))) result = ((p as LookupProperty).Value as CrmReference).Value;
+                    if (typeof(T).Equals(typeof(string))) result = (p as LookupProperty).Value.name;
+                    else if (typeof(T).Equals(typeof(Guid))) result = (p as LookupProperty).Value.Value;
                     break;
                 case "CustomerProperty":
-                    if (typeof(T).Equals(typeof(string))) result = ((p as CustomerProperty).Value as CrmReference).name;
-                    else if (typeof(T).Equals(typeof(Guid))) result = ((p as CustomerProperty).Value as CrmReference).Value;
+                    if (typeof(T).Equals(typeof(string))) result = (p as CustomerProperty).Value.name;
+                    else if (typeof(T).Equals(typeof(Guid))) result = (p as CustomerProperty).Value.Value;
                     break;
                 case "StatusProperty":
                     if (typeof(T).Equals(typeof(string))) result = (p as StatusProperty).Value.name;
@@ -159,7 +159,7 @@ namespace Ixrelor.Crm.ViewProxy.Service.Common
         }
 
         /// <summary>
-        /// Removes this string's pagination flag
+        /// Removes the percent characters from this string
         /// </summary>
         /// <param name="theString">this string</param>
         /// <returns></returns>
