@@ -202,7 +202,7 @@ namespace AlvoZa.Crm.ExternalView.Service.Common
         {
             try
             {
-                Guid theGuid = new Guid(theString);
+                new Guid(theString);
                 return true;
             }
             catch (Exception)
